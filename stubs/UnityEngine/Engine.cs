@@ -27,6 +27,8 @@ namespace UnityEngine {
 
 	public class GameObject : Object {
 		internal List<Component> components = new List<Component>();
+		internal int id = ++made;
+		static int made;
 		public Transform transform;
 
 		// A prefab stays out of the running scene.
@@ -170,7 +172,7 @@ namespace UnityEngine {
 				for (int j = i + 1; j < bodies.Length && bodies[j].transform.position.x - a.x < 1.0f; j++) {
 					Vector3 b = bodies[j].transform.position;
 					if ((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y) + (a.z - b.z) * (a.z - b.z) < 1.0f) {
-						now.Add(scene.IndexOf(bodies[i]) < scene.IndexOf(bodies[j]) ? (bodies[i], bodies[j]) : (bodies[j], bodies[i]));
+						now.Add(bodies[i].id < bodies[j].id ? (bodies[i], bodies[j]) : (bodies[j], bodies[i]));
 					}
 				}
 			}
