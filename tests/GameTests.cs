@@ -104,7 +104,7 @@ public class GameTests {
 		Play();
 		Steer(400.0f, 500.0f);
 		Engine.Run(0.98f);
-		AssertColor(0.0f, 0.0f, 7.5f, new Color(playerVelocity.x, playerVelocity.y, playerVelocity.z));
+		Assert.Equal((0.0f, 0.0f, 7.5f), (playerVelocity.x, playerVelocity.y, playerVelocity.z));
 		Assert.Equal(7.5f, gaia.PlayerReference.transform.position.z, 0.2f);
 		RunTo(179.9f);
 		Assert.Equal((2, 7.5f), (gaia.gameSequence, playerVelocity.magnitude));
@@ -129,7 +129,6 @@ public class GameTests {
 		Play();
 		LifeScript being = beings.First(l => !l.soulmate);
 		Put(1000.0f, player, being);
-		Engine.Frame();
 		Assert.Equal(1, gaia.livesTouched);
 		AssertColor(0.4f, 0.84f, 1.0f, being.GetComponent<MeshRenderer>().material.color);
 		Assert.Equal(180.0f, being.GetComponent<TrailRenderer>().time);
