@@ -27,6 +27,8 @@ public class GaiaScript : MonoBehaviour {
 	
 	public bool soulmatefound;
 
+	bool screenshotTaken;
+
 	public Texture2D titlescreen;
 	
 	// Use this for initialization
@@ -40,6 +42,11 @@ public class GaiaScript : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+		// The quit waits a frame, so that the screenshot is written at the end of the click's frame.
+		if (screenshotTaken) {
+			Application.Quit();
+		}
+
 		// Rain reflects whether R is held during the click that starts the game, and that choice
 		// decides which prefab fills the field.
 		if (Input.GetKey(KeyCode.R)) {
@@ -64,9 +71,8 @@ public class GaiaScript : MonoBehaviour {
 			case 3: //Intermediate screenshot moment
 				break;
 			case 4: //Last lil bit, take a screenie
-				// The screenshot is requested in the same frame as the quit.
 				Application.CaptureScreenshot("IWillBeRemembered.png");
-				Application.Quit();
+				screenshotTaken = true;
 				break;
 			}
 		}

@@ -109,7 +109,7 @@ namespace UnityEngine {
 
 	public static class Application {
 		public static void Quit () { Engine.quit = true; }
-		public static void CaptureScreenshot (string filename) { File.WriteAllText(filename, Engine.screen); }
+		public static void CaptureScreenshot (string filename) { Engine.shot = filename; }
 	}
 
 	/// <summary>
@@ -121,6 +121,7 @@ namespace UnityEngine {
 		public static bool quit;
 		public static string screen = "";
 		internal static float step;
+		internal static string shot;
 		internal static List<string> drawn = new List<string>();
 		static HashSet<(GameObject, GameObject)> touching = new HashSet<(GameObject, GameObject)>();
 		static Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
@@ -161,6 +162,9 @@ namespace UnityEngine {
 			string now = string.Join("\n", drawn);
 			if (now != screen) Console.WriteLine("[screen at " + Time.time.ToString("0.00") + " s]\n" + now);
 			screen = now;
+			// A screenshot is written at the end of its frame, which a game that quit in that frame does not reach.
+			if (shot != null && !quit) File.WriteAllText(shot, screen);
+			shot = null;
 			Input.before = new HashSet<KeyCode>(Input.held);
 		}
 

@@ -37,6 +37,10 @@ namespace UnityEngine {
 		public Rect (float x, float y, float width, float height) {}
 	}
 
+	public static class Mathf {
+		public static float Min (float a, float b) => Math.Min(a, b);
+	}
+
 	public static class Time {
 		public static float time;
 		public static float timeScale = 1.0f;
