@@ -50,11 +50,12 @@ public class CamTrollyScript : MonoBehaviour {
 			}
 			
 			// After 60 s the sky blends from sunrise to sunset over 120 s. At 120 s elapsed the
-			// blend is halfway, and it is fully dark at 180 s.
+			// blend is halfway, and it is fully dark from 180 s on.
 			if (Time.time-StartTime > 60.0f){
-				Color temp = new Color(sunrise.r*(1.0f-((Time.time-StartTime-60.0f)/120.0f))+sunset.r*((Time.time-StartTime-60.0f)/120.0f),
-			                       sunrise.g*(1.0f-((Time.time-StartTime-60.0f)/120.0f))+sunset.g*((Time.time-StartTime-60.0f)/120.0f),
-			                       sunrise.b*(1.0f-((Time.time-StartTime-60.0f)/120.0f))+sunset.b*((Time.time-StartTime-60.0f)/120.0f));
+				float blend = Mathf.Min((Time.time-StartTime-60.0f)/120.0f, 1.0f);
+				Color temp = new Color(sunrise.r*(1.0f-blend)+sunset.r*blend,
+			                       sunrise.g*(1.0f-blend)+sunset.g*blend,
+			                       sunrise.b*(1.0f-blend)+sunset.b*blend);
 				camera.backgroundColor = temp;
 			}
 		}

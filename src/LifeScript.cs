@@ -45,15 +45,16 @@ public class LifeScript : MonoBehaviour {
 		if (Time.time - StartTime >= 180.0f) {
 			//the lerp is for the 5 seconds after the trail fades
 			MeshRenderer mrend = (MeshRenderer)GetComponent("MeshRenderer");
-			// Between 180 s and 185 s the grey 0.4 blends toward a dark blue-grey. At 182.5 s each
-			// channel is halfway there.
+			// Between 180 s and 185 s the grey 0.4 blends toward a dark blue-grey, and holds it after
+			// that. At 182.5 s each channel is halfway there.
 			if (Time.time-StartTime > 180.0f) {
-				Color temp = new Color (0.4f * (1.0f - (Time.time - StartTime - 180.0f) / 5.0f)
-						+ 0.15f * ((Time.time - StartTime - 180.0f) / 5.0f),
-				          				0.4f * (1.0f - (Time.time - StartTime - 180.0f) / 5.0f)
-						+ 0.15f * ((Time.time - StartTime - 180.0f) / 5.0f),
-				          				0.4f * (1.0f - (Time.time - StartTime - 180.0f) / 5.0f)
-						+ 0.176f * ((Time.time - StartTime - 180.0f) / 5.0f));
+				float blend = Mathf.Min((Time.time - StartTime - 180.0f) / 5.0f, 1.0f);
+				Color temp = new Color (0.4f * (1.0f - blend)
+						+ 0.15f * blend,
+				          				0.4f * (1.0f - blend)
+						+ 0.15f * blend,
+				          				0.4f * (1.0f - blend)
+						+ 0.176f * blend);
 				mrend.material.SetColor ("_Color", temp);
 			} 
 		}

@@ -179,6 +179,8 @@ public class GameTests {
 		Assert.True(beings.Count(l => l.rigidbody.velocity.magnitude > 0.0f) > 1000);
 		RunTo(182.5f);
 		AssertColor(0.275f, 0.275f, 0.288f, beings[0].GetComponent<MeshRenderer>().material.color);
+		RunTo(190.0f);
+		AssertColor(0.15f, 0.15f, 0.176f, beings[0].GetComponent<MeshRenderer>().material.color);
 	}
 
 	[Fact]
@@ -205,6 +207,8 @@ public class GameTests {
 		AssertColor(0.31f, 0.42f, 0.42f, gaia.CameraReference.backgroundColor);
 		Assert.True(gaia.CameraReference.transform.position.y > camera.y);
 		RunTo(180.0f);
+		AssertColor(0.0f, 0.0f, 0.0f, gaia.CameraReference.backgroundColor);
+		RunTo(190.0f);
 		AssertColor(0.0f, 0.0f, 0.0f, gaia.CameraReference.backgroundColor);
 	}
 
