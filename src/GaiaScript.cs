@@ -171,8 +171,7 @@ public class GaiaScript : MonoBehaviour {
 				                                                                 0.0f,
 				                                                                 (Random.value-0.5f)*500.0f),
 				                                         LifePrefab.transform.rotation);
-				Vector3 tempv3 = tempobj.transform.position;
-				if (tempv3.magnitude <= 5.0f){
+				if (tempobj.transform.position.magnitude <= 5.0f){
 					tempobj.transform.position += new Vector3(10.0f,0.0f,10.0f);
 				}
 				templscr = (LifeScript)(tempobj.GetComponent ("LifeScript"));
