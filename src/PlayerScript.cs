@@ -33,10 +33,9 @@ public class PlayerScript : MonoBehaviour {
 		if (gameplay) {
 			if (Time.time - StartTime <= 180.0f){
 				if (Input.GetMouseButton(0)){
-					Vector3 temp = Input.mousePosition;
 					// Direction is taken from the screen centre and normalized, so speed stays at
 					// 7.5 whatever the mouse distance.
-					Vector3 tempv3 = new Vector3(temp.x - Screen.width/2,
+					Vector3 tempv3 = new Vector3(Input.mousePosition.x - Screen.width/2,
 			                             0.0f,
 			                             Input.mousePosition.y - Screen.height/2);
 					tempv3.Normalize();
