@@ -48,9 +48,8 @@ public class PlayerScript : MonoBehaviour {
 			} else {
 				rigidbody.velocity = new Vector3(0.0f,0.0f,0.0f);
 				gameplay = false;
-				GaiaScript gaiasref = (GaiaScript)(GaiaRef.GetComponent("GaiaScript"));
-				gaiasref.gameSequence = 3;
-				gaiasref.twittertime = Time.time;
+				GaiaRef.gameSequence = 3;
+				GaiaRef.twittertime = Time.time;
 			}
 		}
 
